@@ -92,6 +92,7 @@ public partial class PaymentGateway_ResponseUPIHDFC : System.Web.UI.Page
     {
         UPIHDFCBankResponse objUPIHDFCBankResponse = new UPIHDFCBankResponse();
         int iReturnStatus = 0;
+        int iDataSetStatus = 0;
         string strErrorMessage = string.Empty;
 
         GenericDBManipulation.DataFetcher objDataFetcher = new GenericDBManipulation.DataFetcher(FT.GenericBL.GenericConfigManager.PG_CONN_STRING);
@@ -127,7 +128,7 @@ public partial class PaymentGateway_ResponseUPIHDFC : System.Web.UI.Page
 
 
                 string strGetUPIResData = "Exec stp_GetPGHDFCResponseDetails '" + EscapeSqlValue(objUPIHDFCBankResponse.UPITxnRefNo) + "','" + EscapeSqlValue(objUPIHDFCBankResponse.TransactionRefNo) + "'";
-                DataSet dsBankResponse = objDataFetcher.ExecuteDataSet(strGetUPIResData, ref iReturnStatus, ref strErrorMessage);
+                DataSet dsBankResponse = objDataFetcher.ExecuteDataSet(strGetUPIResData, ref iDataSetStatus, ref strErrorMessage);
                 if (dsBankResponse != null && dsBankResponse.Tables.Count > 0 && dsBankResponse.Tables[0].Rows.Count > 0)
                 {
                     DataRow dr = dsBankResponse.Tables[0].Rows[0];
@@ -139,8 +140,7 @@ public partial class PaymentGateway_ResponseUPIHDFC : System.Web.UI.Page
 
                         FT.LogWriter.WriteLog("ReponseUPIHDFC.cs", "InsertUPIHDFCBankResponse", "Return Value: " + iSTatus + "LIMIT Update Flag set to 1: " + objUPIHDFCBankResponse.TransactionRefNo + " ", strLogFolder);
 
-                        string strParam = string.Join(",", dr.ItemArray);
-                        string[] arrparamtemp = strParam.Split(',').ToArray();
+                        string[] arrparamtemp = dr.ItemArray.Select(objItem => Convert.ToString(objItem)).ToArray();
                         string strprocessstatus = setTransactionResponseParams(arrparamtemp);
                         FT.LogWriter.WriteLog(strLogFile, "InserUPIDFCBankReponse", "Response from AllBankResponse Received: " + strprocessstatus + " processed into ProcessBankResponse ", strLogFolder);
                     }
