@@ -133,12 +133,12 @@ public partial class PaymentGateway_ResponseUPIHDFC : System.Web.UI.Page
                 {
                     DataRow dr = dsBankResponse.Tables[0].Rows[0];
 
-                    if (!Convert.ToBoolean(dr["LiMitUpdateFlag"]))
+                    if (!Convert.ToBoolean(dr["LimitUpdateFlag"]))
                     {
-                        int iSTatus = 0;
-                        objDataFetcher.ExecuteQuery("stp_PGHDFCUpdateLimitFlag '" + EscapeSqlValue(objUPIHDFCBankResponse.TransactionRefNo) + "'", ref iSTatus, ref strErrorMessage);
+                        int iStatus = 0;
+                        objDataFetcher.ExecuteQuery("stp_PGHDFCUpdateLimitFlag '" + EscapeSqlValue(objUPIHDFCBankResponse.TransactionRefNo) + "'", ref iStatus, ref strErrorMessage);
 
-                        FT.LogWriter.WriteLog("ReponseUPIHDFC.cs", "InsertUPIHDFCBankResponse", "Return Value: " + iSTatus + "LIMIT Update Flag set to 1: " + objUPIHDFCBankResponse.TransactionRefNo + " ", strLogFolder);
+                        FT.LogWriter.WriteLog("ReponseUPIHDFC.cs", "InsertUPIHDFCBankResponse", "Return Value: " + iStatus + "LIMIT Update Flag set to 1: " + objUPIHDFCBankResponse.TransactionRefNo + " ", strLogFolder);
 
                         string[] arrparamtemp = dr.ItemArray.Select(objItem => Convert.ToString(objItem)).ToArray();
                         string strprocessstatus = setTransactionResponseParams(arrparamtemp);
