@@ -38,27 +38,23 @@ public partial class PaymentGateway_ResponseUPIHDFC : System.Web.UI.Page
 
     protected void Page_Load(object sender, EventArgs e)
     {
-        string strfinalresult = string.Empty;
         string strGetUPIResponse = string.Empty;
         string strResponse = string.Empty;
-        String key = Convert.ToString(PGConfigManager.PG_UPIHDFC_MERCHANT_KEY);
+        String key = PGConfigManager.PG_UPIHDFC_MERCHANT_KEY;
         if (!IsPostBack)
         {
             try
             {
 
-                NameValueCollection form = new NameValueCollection();
-
                 if (Request.Form.Count != 0)
                 {
-                    form = Request.Form;
-                    FT.LogWriter.WriteLog(strLogFile, "Page_Load", form.ToString(), strLogFolder);
-                    strGetUPIResponse = Convert.ToString(form.Get(0));
+                    FT.LogWriter.WriteLog(strLogFile, "Page_Load", Request.Form.ToString(), strLogFolder);
+                    strGetUPIResponse = Request.Form.Get(0);
                     FT.LogWriter.WriteLog(strLogFile, "Page_Load", "strGetUPIResponse:" + strGetUPIResponse, strLogFolder);
                 }
                 else
                 {
-                    strGetUPIResponse = Convert.ToString(Request.QueryString["meRes"]);
+                    strGetUPIResponse = Request.QueryString["meRes"];
                     FT.LogWriter.WriteLog(strLogFile, "Page_Load", "strGetUPIResponse:" + strGetUPIResponse, strLogFolder);
                 }
 
@@ -182,7 +178,7 @@ public partial class PaymentGateway_ResponseUPIHDFC : System.Web.UI.Page
             NVCResponse.Add("VPABuyer", paramsArray[8].Trim());
             NVCResponse.Add("AccountNo", Convert.ToString(Session["AccountNo"]));
 
-            string strResponseTime = paramsArray[3].ToString();
+            string strResponseTime = paramsArray[3];
             string strResponsecode = paramsArray[6].Trim();
             if (strResponseTime == "FAILED" || strResponseTime == "SUCCESS")
             {
