@@ -109,7 +109,7 @@ public partial class PaymentGateway_ResponseUPIHDFC : System.Web.UI.Page
                 objUPIHDFCBankResponse.VPABuyer = strUPITransparam[8];
                 objUPIHDFCBankResponse.CustRefNo = strUPITransparam[9];
 
-                FT.LogWriter.WriteLog(strLogFile, "001-00-624383-InsertUPIHDFCBankResponse", "UPI Trans No :" + objUPIHDFCBankResponse.UPITxnRefNo + " ," +
+                FT.LogWriter.WriteLog(strLogFile, "InsertUPIHDFCBankResponse", "UPI Trans No :" + objUPIHDFCBankResponse.UPITxnRefNo + " ," +
                     "Trans RefNo :" + objUPIHDFCBankResponse.TransactionRefNo + ", Status :" + objUPIHDFCBankResponse.Status + ", Response Code :" +
                     objUPIHDFCBankResponse.ResponseCode + ", Status Desc :" + objUPIHDFCBankResponse.StatusDescription, strLogFolder);
 
